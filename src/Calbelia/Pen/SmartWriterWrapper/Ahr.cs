@@ -284,6 +284,149 @@ namespace Calbelia.Pen.SmartWriterWrapper {
 			return (ReturnTypeEnum) Module.AHR_Config_SetLanguages((uint) ((int) language));
 		}
 
+		/// <summary>
+		/// One pen point; the coordinates are cast to ushort as in SetMaxXY.
+		/// </summary>
+		public unsafe ReturnTypeEnum AddPoint(int x, int y)
+		{
+			AHR_POINT ahr_point1;
+			ahr_point1.x = (ushort) x;
+			ahr_point1.y = (ushort) y;
+			return (ReturnTypeEnum) Module.AHR_AddPoint(&ahr_point1);
+		}
+		
+		/// <summary>
+		/// Asked with null, the engine answers the number of results; asked again, it fills them.
+		/// </summary>
+		public unsafe ResultStruct[] GetRecognitionResults()
+		{
+			ResultStruct[] structArray1 = new ResultStruct[Module.AHR_GetRecognitionResults(null)];
+			fixed (ResultStruct* structPtr1 = structArray1)
+			{
+				Module.AHR_GetRecognitionResults(structPtr1);
+			}
+			return structArray1;
+		}
+		
+		/// <summary>
+		/// modelNumber receives the number of the model just trained.
+		/// </summary>
+		public unsafe ReturnTypeEnum FinishTraining(ushort code, out ushort modelNumber)
+		{
+			ushort num1 = 0;
+			int num2 = Module.AHR_FinishTraining(code, &num1);
+			modelNumber = num1;
+			return (ReturnTypeEnum) num2;
+		}
+		
+		public unsafe ReturnTypeEnum SetSegmentation(SegTypeEnum segType, BoxInfoStruct boxInfo)
+		{
+			return (ReturnTypeEnum) Module.AHR_Config_SetSegmentation((int) segType, &boxInfo);
+		}
+		
+		/// <summary>
+		/// Writes the blocks that hold the loaded library, and gives Success only when all of
+		/// their bytes reach the file.
+		/// </summary>
+		public unsafe ReturnTypeEnum SaveLibrary(string fileName)
+		{
+			AHR_LIB_LOAD_INFO ahr_lib_load_info1;
+			uint num1;
+			int num2;
+			uint num3 = 0;
+			uint num4 = 0;
+			int num5 = Module.AHR_GetLibrarySaveInfo(&ahr_lib_load_info1, &num1, &num2);
+			if (num5 != 1)
+			{
+				return (ReturnTypeEnum) num5;
+			}
+			void* voidPtr1 = this.OpenFile(fileName, 0x40000000, 2);
+			if (voidPtr1 == (void*) -1)
+			{
+				return ReturnTypeEnum.Error;
+			}
+			Module.WriteFile(voidPtr1, ahr_lib_load_info1.p1stBlock, ahr_lib_load_info1.size1stBlock, &num3, null);
+			Module.WriteFile(voidPtr1, ahr_lib_load_info1.pModels, ahr_lib_load_info1.sizeModels, &num4, null);
+			Module.CloseHandle(voidPtr1);
+			return (ReturnTypeEnum) (((num3 + num4) == num1) ? 1 : 0);
+		}
+		
+		/// <summary>
+		/// Reads a saved library into the trained layout. The first block's size becomes the
+		/// number of bytes read into it, so the engine refuses a file too short to hold one.
+		/// </summary>
+		public unsafe ReturnTypeEnum LoadLibrary(string fileName)
+		{
+			void* voidPtr1 = this.OpenFile(fileName, 0x80000000, 3);
+			if (voidPtr1 == (void*) -1)
+			{
+				return ReturnTypeEnum.Error;
+			}
+			this.ReleaseLibBlocks();
+			this.InitTrainedLibraryBlocks();
+			m_libLoadInfo.size1stBlock = this.ReadBlock(voidPtr1, m_libLoadInfo.p1stBlock, m_libLoadInfo.size1stBlock);
+			this.ReadBlock(voidPtr1, m_libLoadInfo.pModels, m_libLoadInfo.sizeModels);
+			Module.CloseHandle(voidPtr1);
+			return this.LoadLibraryA(LibLoadInitTypeEnum.StartWithExistingLibrary, SeedTypeEnum.NoSeed);
+		}
+		
+		private unsafe void* OpenFile(string fileName, uint access, uint creation)
+		{
+			sbyte* numPtr1 = (sbyte*) Marshal.StringToHGlobalAnsi(fileName);
+			void* voidPtr1 = Module.CreateFileA(numPtr1, access, 0, null, creation, 0x80, null);
+			Marshal.FreeHGlobal((System.IntPtr) numPtr1);
+			return voidPtr1;
+		}
+		
+		/// <summary>
+		/// Reads on until the block is full or the file ends, and returns the bytes read.
+		/// </summary>
+		private unsafe uint ReadBlock(void* handle, void* block, uint size)
+		{
+			uint num1 = 0;
+			uint num2 = 0;
+			while ((num1 < size) && (Module.ReadFile(handle, (void*) (((byte*) block) + num1), size - num1, &num2, null) != 0) && (num2 != 0))
+			{
+				num1 += num2;
+			}
+			return num1;
+		}
+		
+		private unsafe void InitDefaultLibraryBlocks()
+		{
+			int num1;
+			Module.AHR_GetMinimal1stBlockSize(&num1);
+			m_libLoadInfo.size1stBlock = (uint) num1;
+			m_libLoadInfo.p1stBlock = Module.malloc((uint) num1);
+		}
+		
+		private unsafe void InitTrainedLibraryBlocks()
+		{
+			int num1;
+			this.InitDefaultLibraryBlocks();
+			Module.AHR_GetMaximalModelSize(&num1);
+			m_libLoadInfo.sizeModels = (uint) (num1 * NUM_TRAINED_MODELS);
+			m_libLoadInfo.pModels = Module.malloc(m_libLoadInfo.sizeModels);
+		}
+		
+		/// <summary>
+		/// Blocks from malloc go back with free, and nothing stays loaded.
+		/// </summary>
+		private unsafe void ReleaseLibBlocks()
+		{
+			Module.free(m_libLoadInfo.p1stBlock);
+			Module.free(m_libLoadInfo.pModels);
+			m_libLoadInfo = new AHR_LIB_LOAD_INFO();
+		}
+		
+		private unsafe ReturnTypeEnum LoadLibraryA(LibLoadInitTypeEnum initType, SeedTypeEnum seedType)
+		{
+			fixed (AHR_LIB_LOAD_INFO* ahr_lib_load_infoPtr1 = &m_libLoadInfo)
+			{
+				return (ReturnTypeEnum) Module.AHR_LoadLibrary(ahr_lib_load_infoPtr1, (int) initType, (int) seedType);
+			}
+		}
+
 		private AHR_LIB_LOAD_INFO m_libLoadInfo;
 		private bool m_recSessionInitialized;
 		private const int NUM_TRAINED_MODELS = 100;
