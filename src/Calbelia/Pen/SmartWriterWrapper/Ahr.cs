@@ -253,7 +253,7 @@ namespace Calbelia.Pen.SmartWriterWrapper {
 		{
 			this.ReleaseLibBlocks();
 			this.InitDefaultLibraryBlocks();
-			return this.LoadLibraryA(LibLoadInitTypeEnum.StartWithNewLibrary, SeedTypeEnum.FullSeed);
+			return this.LoadLibrary(LibLoadInitTypeEnum.StartWithNewLibrary, SeedTypeEnum.FullSeed);
 		}
 		
 		/// <summary>
@@ -271,7 +271,7 @@ namespace Calbelia.Pen.SmartWriterWrapper {
 			{
 				this.InitDefaultLibraryBlocks();
 			}
-			return this.LoadLibraryA(LibLoadInitTypeEnum.StartWithNewLibrary, seedType);
+			return this.LoadLibrary(LibLoadInitTypeEnum.StartWithNewLibrary, seedType);
 		}
 		
 		public ReturnTypeEnum ClearLibrary()
@@ -367,7 +367,7 @@ namespace Calbelia.Pen.SmartWriterWrapper {
 			m_libLoadInfo.size1stBlock = this.ReadBlock(voidPtr1, m_libLoadInfo.p1stBlock, m_libLoadInfo.size1stBlock);
 			this.ReadBlock(voidPtr1, m_libLoadInfo.pModels, m_libLoadInfo.sizeModels);
 			Module.CloseHandle(voidPtr1);
-			return this.LoadLibraryA(LibLoadInitTypeEnum.StartWithExistingLibrary, SeedTypeEnum.NoSeed);
+			return this.LoadLibrary(LibLoadInitTypeEnum.StartWithExistingLibrary, SeedTypeEnum.NoSeed);
 		}
 		
 		private unsafe void* OpenFile(string fileName, uint access, uint creation)
@@ -419,7 +419,7 @@ namespace Calbelia.Pen.SmartWriterWrapper {
 			m_libLoadInfo = new AHR_LIB_LOAD_INFO();
 		}
 		
-		private unsafe ReturnTypeEnum LoadLibraryA(LibLoadInitTypeEnum initType, SeedTypeEnum seedType)
+		private unsafe ReturnTypeEnum LoadLibrary(LibLoadInitTypeEnum initType, SeedTypeEnum seedType)
 		{
 			fixed (AHR_LIB_LOAD_INFO* ahr_lib_load_infoPtr1 = &m_libLoadInfo)
 			{
