@@ -105,16 +105,16 @@ namespace Calbelia.Pen.SmartWriterWrapper {
 		/// </summary>
 		public ReturnTypeEnum Init()
 		{
-			int num1 = 0;
+			ReturnTypeEnum num1 = ReturnTypeEnum.Error;
 			if (!m_recSessionInitialized)
 			{
-				num1 = Module.AHR_Init();
-				if (num1 == 1)
+				num1 = (ReturnTypeEnum) Module.AHR_Init();
+				if (num1 == ReturnTypeEnum.Success)
 				{
 					m_recSessionInitialized = true;
 				}
 			}
-			return (ReturnTypeEnum)num1;
+			return num1;
 		}
 		
 		public unsafe ReturnTypeEnum SetConstraint(uint categories, CodeRangeType[] codesArray)
@@ -200,16 +200,16 @@ namespace Calbelia.Pen.SmartWriterWrapper {
 		/// </summary>
 		public ReturnTypeEnum Close()
 		{
-			int num1 = 0;
+			ReturnTypeEnum num1 = ReturnTypeEnum.Error;
 			if (m_recSessionInitialized)
 			{
-				num1 = Module.AHR_Close();
-				if (num1 == 1)
+				num1 = (ReturnTypeEnum) Module.AHR_Close();
+				if (num1 == ReturnTypeEnum.Success)
 				{
 					m_recSessionInitialized = false;
 				}
 			}
-			return (ReturnTypeEnum) num1;
+			return num1;
 		}
 		
 		public ReturnTypeEnum EndOfStroke()
@@ -227,22 +227,22 @@ namespace Calbelia.Pen.SmartWriterWrapper {
 		/// </summary>
 		public ReturnTypeEnum RecognizeData()
 		{
-			int num1 = 0;
+			ReturnTypeEnum num1 = ReturnTypeEnum.Error;
 			if (m_recSessionInitialized)
 			{
-				num1 = Module.AHR_RecognizeData();
+				num1 = (ReturnTypeEnum) Module.AHR_RecognizeData();
 			}
-			return (ReturnTypeEnum) num1;
+			return num1;
 		}
 		
 		public ReturnTypeEnum ResetData()
 		{
-			int num1 = 0;
+			ReturnTypeEnum num1 = ReturnTypeEnum.Error;
 			if (m_recSessionInitialized)
 			{
-				num1 = Module.AHR_ResetData();
+				num1 = (ReturnTypeEnum) Module.AHR_ResetData();
 			}
-			return (ReturnTypeEnum) num1;
+			return num1;
 		}
 		
 		/// <summary>
@@ -335,10 +335,10 @@ namespace Calbelia.Pen.SmartWriterWrapper {
 			int num2;
 			uint num3 = 0;
 			uint num4 = 0;
-			int num5 = Module.AHR_GetLibrarySaveInfo(&ahr_lib_load_info1, &num1, &num2);
-			if (num5 != 1)
+			ReturnTypeEnum num5 = (ReturnTypeEnum) Module.AHR_GetLibrarySaveInfo(&ahr_lib_load_info1, &num1, &num2);
+			if (num5 != ReturnTypeEnum.Success)
 			{
-				return (ReturnTypeEnum) num5;
+				return num5;
 			}
 			void* voidPtr1 = this.OpenFile(fileName, 0x40000000, 2);
 			if (voidPtr1 == (void*) -1)
@@ -348,7 +348,7 @@ namespace Calbelia.Pen.SmartWriterWrapper {
 			Module.WriteFile(voidPtr1, ahr_lib_load_info1.p1stBlock, ahr_lib_load_info1.size1stBlock, &num3, null);
 			Module.WriteFile(voidPtr1, ahr_lib_load_info1.pModels, ahr_lib_load_info1.sizeModels, &num4, null);
 			Module.CloseHandle(voidPtr1);
-			return (ReturnTypeEnum) (((num3 + num4) == num1) ? 1 : 0);
+			return ((num3 + num4) == num1) ? ReturnTypeEnum.Success : ReturnTypeEnum.Error;
 		}
 		
 		/// <summary>
