@@ -134,8 +134,8 @@ namespace Calbelia.Pen.SmartWriterWrapper {
 			// The loop uses <= so that the terminator entry is copied too.
 			for (num1 = 0; num1 <= num2; num1++)
 			{
-				((ushort*) ((num1 * 4) + ((long) ptr1)))[0] = codesArray[num1].start;
-				((ushort*) ((((long) ptr1) + (num1 * 4)) + 2))[0] = codesArray[num1].end;
+				((ushort*) ptr1)[num1 * 2] = codesArray[num1].start;
+				((ushort*) ptr1)[(num1 * 2) + 1] = codesArray[num1].end;
 			}
 			return (ReturnTypeEnum) Module.AHR_Config_SetConstraint((int) categories, (AHR_CODE_RANGE_TYPE*) ptr1);
 		}
@@ -281,7 +281,7 @@ namespace Calbelia.Pen.SmartWriterWrapper {
 		
 		public ReturnTypeEnum SetLanguages(LangEnum language)
 		{
-			return (ReturnTypeEnum) Module.AHR_Config_SetLanguages((uint) ((int) language));
+			return (ReturnTypeEnum) Module.AHR_Config_SetLanguages((uint) language);
 		}
 
 		/// <summary>
@@ -385,7 +385,7 @@ namespace Calbelia.Pen.SmartWriterWrapper {
 		{
 			uint num1 = 0;
 			uint num2 = 0;
-			while ((num1 < size) && (Module.ReadFile(handle, (void*) (((byte*) block) + num1), size - num1, &num2, null) != 0) && (num2 != 0))
+			while ((num1 < size) && (Module.ReadFile(handle, ((byte*) block) + num1, size - num1, &num2, null) != 0) && (num2 != 0))
 			{
 				num1 += num2;
 			}
