@@ -1,7 +1,6 @@
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Security.Permissions;
-using Microsoft.VisualC;
 
 namespace Calbelia.Pen.SmartWriterWrapper {
 	sealed public partial class Ahr {
@@ -70,7 +69,7 @@ namespace Calbelia.Pen.SmartWriterWrapper {
   /// <summary>
   /// Sequential layout keeps the field order the same as the native struct that the engine reads.
   /// </summary>
-  [StructLayout(LayoutKind.Sequential), MiscellaneousBits(1)]
+  [StructLayout(LayoutKind.Sequential)]
         public struct BoxInfoStruct {
             public int cxBox;
             public int cyBox;
@@ -84,7 +83,7 @@ namespace Calbelia.Pen.SmartWriterWrapper {
 
 
 
-		[StructLayout(LayoutKind.Sequential), MiscellaneousBits(1)]
+		[StructLayout(LayoutKind.Sequential)]
 		public struct CodeRangeType 
 		{
 			public ushort start;
@@ -93,7 +92,7 @@ namespace Calbelia.Pen.SmartWriterWrapper {
 		
 		
 		
-		[StructLayout(LayoutKind.Sequential), MiscellaneousBits(1)]
+		[StructLayout(LayoutKind.Sequential)]
         public struct ResultStruct {
             public short Res;
             public ushort FirstBoxIndex;
@@ -152,7 +151,7 @@ namespace Calbelia.Pen.SmartWriterWrapper {
 		/// <summary>
 		/// The engine takes an int flag, where 1 means on and 0 means off.
 		/// </summary>
-		public ReturnTypeEnum SetLing([MarshalAs(UnmanagedType.U1)] bool on)
+		public ReturnTypeEnum SetLing(bool on)
 		{
 			int num1;
 			if (!on)
@@ -166,7 +165,7 @@ namespace Calbelia.Pen.SmartWriterWrapper {
 			return (ReturnTypeEnum) Module.AHR_Config_SetLing(num1);
 		}
 		
-		public ReturnTypeEnum SetDrift([MarshalAs(UnmanagedType.U1)] bool drift)
+		public ReturnTypeEnum SetDrift(bool drift)
 		{
 			int num1;
 			if (!drift)
@@ -180,7 +179,7 @@ namespace Calbelia.Pen.SmartWriterWrapper {
 			return (ReturnTypeEnum) Module.AHR_Config_SetDrift(num1);
 		}
 		
-		public ReturnTypeEnum SetEnableNewLine([MarshalAs(UnmanagedType.U1)] bool enableNewLine)
+		public ReturnTypeEnum SetEnableNewLine(bool enableNewLine)
 		{
 			int num1;
 			if (!enableNewLine)
@@ -260,7 +259,7 @@ namespace Calbelia.Pen.SmartWriterWrapper {
 		/// When extraMemory is true, the trained-library block layout is used instead of the
 		/// default one.
 		/// </summary>
-		public ReturnTypeEnum LoadNewLibrary(SeedTypeEnum seedType, [MarshalAs(UnmanagedType.U1)] bool extraMemory)
+		public ReturnTypeEnum LoadNewLibrary(SeedTypeEnum seedType, bool extraMemory)
 		{
 			this.ReleaseLibBlocks();
 			if (extraMemory)
